@@ -17,5 +17,6 @@ public class ButtonHaptic : MonoBehaviour
 
     void OnClick()
     {
+        if (canPlay) Handheld.Vibrate();
     }
 }

@@ -151,11 +151,13 @@ namespace Obnerix
 		public void KetchappSquareShow ()
 		{
 			Debug.Log( string.Format( "[KetchappSquareShow] Pos{0}  {1}", xPosKetchappSquare, yPosKetchappSquare ) );
+			KetchappPromo.ShowKetchappSquare( xPosKetchappSquare, yPosKetchappSquare );
 		}		
 
 
 		public void KetchappSquareHide ()
 		{
+			KetchappPromo.RemoveKetchappSquare();
 		}
 
 

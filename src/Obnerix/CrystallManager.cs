@@ -88,7 +88,7 @@ namespace Obnerix
 			_endCoinsPerCrystall = value - ( _coinsPerCrystall * count );
 			_crystallsParent.position = startPosition;
 			for ( int a = 0; a < count; a++ ) {
-				_tmpCrystall = ( Crystall )( PoolCollection.GetPool( (int)EPool.Crystalls ).GetElement()._script );
+				_tmpCrystall = ( Crystall )( PoolCollection.GetPool( (int)EPoolType.Crystalls ).GetElement()._script );
 				// Targets are random within ±_range of the burst centre on each axis.
 				_rangeX = _crystallsParent.position.x + UnityEngine.Random.Range( -_range, _range );
 				_rangeY = _crystallsParent.position.y + UnityEngine.Random.Range( -_range, _range );
@@ -150,7 +150,7 @@ namespace Obnerix
 		{
 			yield return new WaitForSeconds (_spawnDurationMax);
 			for ( int a = count; a > 0; a-- ) {
-				MonoSingleton<SoundController>.Instance.PlayOneShotClip( (int)ESound.Crystall, (int)EAudioSource.Crystall );
+				MonoSingleton<SoundController>.Instance.PlayOneShotClip( SoundController.SoundChannel.Crystall, (int)ESounds.Crystall );
 				MonoSingleton<GUIController>.Instance.AddCoin( _coinsPerCrystall );
 				yield return new WaitForSeconds (_timerBetweenCollect);
 			}

@@ -273,7 +273,7 @@ namespace Obnerix
 		_guiAnimation.Play(_presentClip.name);
 		// The delay is the length of the clip looked up by its literal name, not of _presentClip,
 		// so that name must stay registered on the Animation component.
-		Invoke("EventGetPresent", ClipLeght("13_Present"));
+		Invoke("EventGetCointPresent", ClipLeght("13_Present"));
 		}
 
 	public void AfterPresent()

@@ -86,7 +86,7 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
     bool _firstRun;
     bool _spinnerIsUse;
     Transform _oldButtonInSlot;
-    bool _hideTelbetorSquare;
+    bool _hideKetchappSquare;
 
     public bool NewSkinAvailable { get; set; }
 
@@ -126,7 +126,7 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
     /// </summary>
     public void GameOver(bool afterContinue, bool showInterstetial = true) {
 
-        _hideTelbetorSquare = false;
+        _hideKetchappSquare = false;
 
         // Turn ads take precedence; while they fire, the hop and interstitial counters are not
         // advanced.
@@ -144,8 +144,8 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
                 // With NoAds bought, the hop counter still resets but nothing is shown and the
                 // square stays visible.
                 if(!IAPController.NoAdsPurchased) {
-                    _hideTelbetorSquare = true;
-                    MonoSingleton<AdsController>.Instance.TelbetorSquareHide();
+                    _hideKetchappSquare = true;
+                    MonoSingleton<AdsController>.Instance.KetchappSquareHide();
                     ShowHopAds();
                 }
             } else {
@@ -159,7 +159,7 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
                     _interstitialCounter = 0;
                 } else if (MonoSingleton<RateApp>.Instance.CheckRateApp()) {
                     MonoSingleton<RateApp>.Instance.ShowMenu();
-                    _hideTelbetorSquare = true;
+                    _hideKetchappSquare = true;
                 }
             }
 
@@ -170,9 +170,9 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
 
             // The promo counter is kept at or above the period while the square is hidden, so the
             // promo shows on the next allowed game over.
-            if (!_hideTelbetorSquare) {
+            if (!_hideKetchappSquare) {
                 _promoCounter = 0;
-                StartCoroutine(ShowTelbetorPromo());
+                StartCoroutine(ShowKetchappPromo());
             }
         }
 
@@ -272,9 +272,9 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
         }
     }
 
-    IEnumerator ShowTelbetorPromo() {
+    IEnumerator ShowKetchappPromo() {
         yield return new WaitForSeconds(0.8f);
-        MonoSingleton<AdsController>.Instance.TelbetorSquareShow();
+        MonoSingleton<AdsController>.Instance.KetchappSquareShow();
     }
 
     public void CloseInterstetial() {

@@ -64,6 +64,10 @@ namespace Obnerix
 				EncryptedPlayerPrefs.keys[a] = _playerPrefsKeys[a];
 			}
 
+			if ( _resetAllData ) {
+				PlayerPrefs.DeleteAll();
+			}
+
 			// A missing "GameVersion" means first launch, and all defaults are written. An
 			// existing save only has its version raised, and new keys are never added.
 			if ( EncryptedPlayerPrefs.HasKey( "GameVersion" ) ) {

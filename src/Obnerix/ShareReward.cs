@@ -42,7 +42,7 @@ namespace Obnerix
 
 		public void GetShareReward() {
 			isReward = true;
-			AdsController.Instance.TelbetorSquareHide ();
+			AdsController.Instance.KetchappSquareHide ();
 			ShareController.Instance.ShowShare (AfterGetShareReward, false, true, true);
 		}
 

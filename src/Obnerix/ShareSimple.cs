@@ -16,13 +16,13 @@ namespace Obnerix
 
 		public void GetShareReward() {
 			GUIController.Instance.StopBlinkShareElements ();
-			AdsController.Instance.TelbetorSquareHide ();
+			AdsController.Instance.KetchappSquareHide ();
 			ShareController.Instance.ShowShare (RewardShare, false, true, false);
 		}
 
 		public void GetFastShareReward() {
 			GUIController.Instance.StopBlinkShareElements ();
-			AdsController.Instance.TelbetorSquareHide ();
+			AdsController.Instance.KetchappSquareHide ();
 			ShareController.Instance.ShowShare (RewardShare, true, false, false);
 		}
 			

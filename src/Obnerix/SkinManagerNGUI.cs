@@ -387,11 +387,11 @@ namespace Obnerix {
 
 
         /// <summary>
-        /// Only reacts while the game is in the QUIET state. The centered object is remembered even
+        /// Only reacts while the game is in the Menu state. The centered object is remembered even
         /// when callbacks are ignored, so CenterOnChildSkinAfterAnimation can replay it later.
         /// </summary>
         public void ManualCenterOnChildSkin(GameObject go) {
-            if (MonoSingleton<GameController>.Instance.GameState != GameState.QUIET) {
+            if (MonoSingleton<GameController>.Instance.GameState != EGameState.Menu) {
                 return;
             }
 
@@ -781,7 +781,7 @@ namespace Obnerix {
         }
 
         public int getPriceSkin() {
-            return -99999;
+            return _priceForAllSkins;
         }
 
         public void OpenNewSkin() {
