@@ -1,0 +1,20 @@
+namespace Obnerix
+{
+    /// <summary>
+    /// Адреса страниц и идентификаторы лидерборда, set in the scene.
+    /// </summary>
+    public class URLS : MonoSingleton<URLS>
+    {
+        public string PUBLISHER_FB;
+        public string DEVELOPER_FB;
+        public string PUBLISHER_TW;
+        public string GOOPLEPLAY_LEADERBOARD;
+        public string GOOPLEPLAY_LEADERBOARD_TEST;
+        /// <summary>
+        /// The game's store page, opened to rate it.
+        /// </summary>
+        public string STORE_PAGE;
+        public string OTHER_APPS_HOP;
+        public string OTHER_APPS_TURN;
+    }
+}
