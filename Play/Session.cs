@@ -89,7 +89,7 @@ namespace Play
         static void Tap(string name)
         {
             GameObject button = Find<UIButton>(name);
-            if (button == null || !button.activeInHierarchy)
+            if (button == null || !button.activeInHierarchy || Visibility(button.transform) <= 0f)
             {
                 Console.WriteLine("no button '{0}' on the screen", name);
                 return;
@@ -98,12 +98,29 @@ namespace Play
             Engine.Step();
         }
 
+        /// <summary>
+        /// How visible the object is: the final alpha of the nearest widget or panel on it or
+        /// above it.
+        /// </summary>
+        static float Visibility(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                UIRect rect = t.GetComponent<UIRect>();
+                if (rect != null)
+                {
+                    return rect.finalAlpha;
+                }
+            }
+            return 1f;
+        }
+
         static void Buttons()
         {
             foreach (UIButton button in Engine.Objects.SelectMany(go => go.GetComponents<UIButton>()))
             {
                 string handlers = string.Join(", ", button.onClick.Select(d => d.target.GetType().Name + "." + d.methodName));
-                Console.WriteLine("{0}: {1}{2}", button.name, handlers, button.gameObject.activeInHierarchy ? "" : " (hidden)");
+                Console.WriteLine("{0}: {1}{2}", button.name, handlers, button.gameObject.activeInHierarchy && Visibility(button.transform) > 0f ? "" : " (hidden)");
             }
         }
 
@@ -196,7 +213,8 @@ namespace Play
             foreach (UILabel label in Engine.Objects.SelectMany(go => go.GetComponents<UILabel>()))
             {
                 bool onBlock = label.transform.parent != null && label.transform.parent.GetComponent<UITexture>() != null;
-                if (!onBlock && label.gameObject.activeInHierarchy && label.finalAlpha > 0.01f && !string.IsNullOrEmpty(label.text))
+                bool offScreen = Math.Abs(label.transform.position.x) > 5000f;
+                if (!onBlock && !offScreen && label.gameObject.activeInHierarchy && label.finalAlpha > 0.01f && !string.IsNullOrEmpty(label.text))
                 {
                     string font = label.bitmapFont != null && label.bitmapFont.name != Scene.MainFontName ? " [" + label.bitmapFont.name + "]" : "";
                     Console.WriteLine("  {0}: \"{1}\"{2}", label.name, label.text.Replace("\n", "\\n"), font);
@@ -244,7 +262,7 @@ namespace Play
                 Console.WriteLine("row {0}:{1}", row, cells);
             }
             Transform next = Engine.Objects.First(go => go.name == "NextBlock").transform;
-            Console.WriteLine("next: {0}", next.parent.localScale.x > 0.5f ? next.GetChild(1).GetComponent<UILabel>().text : "-");
+            Console.WriteLine("next: {0}", next.parent.localScale.x > 0.5f && Visibility(next) > 0f ? next.GetChild(1).GetComponent<UILabel>().text : "-");
         }
 
         static T Private<T>(object target, string field)

@@ -14,6 +14,9 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly List<Animation> animations = new List<Animation>();
+        static readonly List<Collider> colliders = new List<Collider>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
@@ -70,6 +73,9 @@ namespace UnityEngine
                 }
             }
             objects.Clear();
+            behaviours.Clear();
+            animations.Clear();
+            colliders.Clear();
             coroutines.Clear();
             invokes.Clear();
             contacts.Clear();
@@ -118,8 +124,9 @@ namespace UnityEngine
             Input.BeginFrame();
 
             UpdateTriggers();
-            MonoBehaviour[] behaviours = Behaviours().ToArray();
-            foreach (MonoBehaviour b in behaviours)
+            behaviours.RemoveAll(b => b.destroyed);
+            MonoBehaviour[] running = behaviours.ToArray();
+            foreach (MonoBehaviour b in running)
             {
                 if (!b.started && IsRunning(b))
                 {
@@ -127,7 +134,7 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             }
-            foreach (MonoBehaviour b in behaviours)
+            foreach (MonoBehaviour b in running)
             {
                 if (b.started && IsRunning(b))
                 {
@@ -141,9 +148,9 @@ namespace UnityEngine
             }
             RunInvokes();
             RunCoroutines(false);
-            foreach (Animation animation in objects.SelectMany(go => go.components).OfType<Animation>().ToArray())
+            foreach (Animation animation in animations.ToArray())
             {
-                if (animation.enabled && animation.gameObject.activeInHierarchy)
+                if (!animation.destroyed && animation.enabled && animation.gameObject.activeInHierarchy)
                 {
                     animation.Advance(time);
                 }
@@ -157,9 +164,9 @@ namespace UnityEngine
         /// </summary>
         public static void ApplicationPause(bool paused)
         {
-            foreach (MonoBehaviour b in Behaviours().ToArray())
+            foreach (MonoBehaviour b in behaviours.ToArray())
             {
-                if (b.gameObject.activeInHierarchy)
+                if (!b.destroyed && b.gameObject.activeInHierarchy)
                 {
                     Call(b, "OnApplicationPause", paused);
                 }
@@ -169,11 +176,6 @@ namespace UnityEngine
         internal static void LoadScene()
         {
             _loadPending = true;
-        }
-
-        static IEnumerable<MonoBehaviour> Behaviours()
-        {
-            return objects.Where(go => !go.destroyed).SelectMany(go => go.components).OfType<MonoBehaviour>();
         }
 
         static bool IsRunning(MonoBehaviour b)
@@ -261,11 +263,28 @@ namespace UnityEngine
             c.go = go;
             Serialization.FillDefaults(c, 0);
             go.components.Add(c);
+            Register(c);
             if (c is MonoBehaviour b && go.activeInHierarchy)
             {
                 Wake(b);
             }
             return c;
+        }
+
+        static void Register(Component c)
+        {
+            if (c is MonoBehaviour b)
+            {
+                behaviours.Add(b);
+            }
+            else if (c is Animation a)
+            {
+                animations.Add(a);
+            }
+            else if (c is Collider collider)
+            {
+                colliders.Add(collider);
+            }
         }
 
         static void Wake(MonoBehaviour b)
@@ -403,6 +422,7 @@ namespace UnityEngine
                     ((Behaviour)cc).enabledFlag = b.enabledFlag;
                 }
                 copy.components.Add(cc);
+                Register(cc);
                 map[c] = cc;
             }
             foreach (Transform child in source.transform.children)
@@ -546,11 +566,11 @@ namespace UnityEngine
         /// </summary>
         static void UpdateTriggers()
         {
-            Collider[] colliders = objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Collider>().Where(c => c.enabled).ToArray();
+            Collider[] active = colliders.Where(c => !c.destroyed && c.enabled && c.go.activeInHierarchy).ToArray();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-            foreach (Collider trigger in colliders.Where(c => c.isTrigger))
+            foreach (Collider trigger in active.Where(c => c.isTrigger))
             {
-                foreach (Collider other in colliders)
+                foreach (Collider other in active)
                 {
                     if (other.go != trigger.go && trigger.Overlaps(other))
                     {
