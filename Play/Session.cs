@@ -188,7 +188,7 @@ namespace Play
         {
             WorldManager world = WorldManager.Instance;
             Console.WriteLine("--- screen at {0:F2} s ---", Time.time);
-            Console.WriteLine("state {0} | clip {1} | score {2} | best {3} | coins {4} | sound {5} | night {6} | fall delay {7:F2} s",
+            Console.WriteLine("state {0} | clip {1} | score {2} | best {3} | coins {4} | sound {5} | night {6} | fall delay {7:F2} s | skin {8}",
                 GameController.Instance.GameState,
                 Find<GUIAnimator>("UI").GetComponent<Animation>().lastPlayed,
                 GUIController.Instance.Score,
@@ -196,7 +196,8 @@ namespace Play
                 SavingData.GetData("Coins"),
                 SoundController.Instance.SoundEnabled ? "on" : "off",
                 GUIController.Instance.NightMode == 0 ? "off" : string.Format("on (background {0}, board {1})", Hex(Find<Camera>("GUICamera").GetComponent<Camera>().backgroundColor), Hex(Find<UISprite>("BoardSprite").GetComponent<UISprite>().color)),
-                Private<float>(world, "_currentSpeed"));
+                Private<float>(world, "_currentSpeed"),
+                world.MainBlock._sprite.mainTexture?.name);
             Board(world);
             Transform coin = Coin.Instance.transform;
             if (Coin.Instance.IsShown)
@@ -209,15 +210,21 @@ namespace Play
                 Color done = ColorManager.Instance._TutorialColors[1];
                 Console.WriteLine("tutorial checks: {0}", string.Join(" ", Enumerable.Range(0, checks.childCount).Select(i => checks.GetChild(i).GetComponent<UIWidget>().color == done ? "done" : "-")));
             }
+            UICenterOnChild shop = Engine.Objects.Select(go => go.GetComponent<UICenterOnChild>()).First(c => c != null);
+            if (Visibility(shop.transform) > 0f && shop.centeredObject != null)
+            {
+                Console.WriteLine("shop: skin {0} in the centre, {1}", shop.centeredObject.name, shop.centeredObject.transform.GetChild(1).gameObject.activeSelf ? "locked" : "open");
+            }
             Console.WriteLine("slots: {0}", string.Join(", ", Enumerable.Range(0, 3).Select(i => Engine.Objects.First(go => go.name == "Slot" + i).transform).Select(s => s.childCount > 0 ? s.GetChild(0).name : "empty")));
             foreach (UILabel label in Engine.Objects.SelectMany(go => go.GetComponents<UILabel>()))
             {
                 bool onBlock = label.transform.parent != null && label.transform.parent.GetComponent<UITexture>() != null;
                 bool offScreen = Math.Abs(label.transform.position.x) > 5000f;
-                if (!onBlock && !offScreen && label.gameObject.activeInHierarchy && label.finalAlpha > 0.01f && !string.IsNullOrEmpty(label.text))
+                string text = label.GetComponent<UIInput>()?.value ?? label.text;
+                if (!onBlock && !offScreen && label.gameObject.activeInHierarchy && label.finalAlpha > 0.01f && !string.IsNullOrEmpty(text))
                 {
                     string font = label.bitmapFont != null && label.bitmapFont.name != Scene.MainFontName ? " [" + label.bitmapFont.name + "]" : "";
-                    Console.WriteLine("  {0}: \"{1}\"{2}", label.name, label.text.Replace("\n", "\\n"), font);
+                    Console.WriteLine("  {0}: \"{1}\"{2}", label.name, text.Replace("\n", "\\n"), font);
                 }
             }
             foreach (UIWidget widget in Engine.Objects.SelectMany(go => go.GetComponents<UIWidget>()))

@@ -87,7 +87,7 @@ namespace Obnerix
 				SavingData.SetData( "OpenSkins", generateEmptySkinsList() );
 				SavingData.SetData( "TotalPatterns", _totalSkins );
 				SavingData.SetData( "OpenPatterns", generateEmptySkinsList() );
-				SavingData.SetData( "SpinnerIsUse", 1 );
+				SavingData.SetData( "SpinnerIsUse", 0 );
 				SavingData.SetData( "NightMode", 0 );
 			}
 		}

@@ -365,7 +365,7 @@ namespace Obnerix {
                 _taSpecialButton.value = 0f;
                 _taLockButton.value = 1f;
                 SwitshBigButtons();
-                SetInfoSkin(_numberCurrentSkin);
+                SetInfoSkin(int.Parse(_centerOnChild.centeredObject.name));
                 _randomSkinLabel.alpha = 0f;
                 _skinInfoProgressLabel.alpha = 1f;
 

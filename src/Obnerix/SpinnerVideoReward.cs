@@ -141,8 +141,8 @@ namespace Obnerix
 		}
 		/// <summary>
 		/// The free path saves the used flag before granting, so the free spin is consumed even if
-		/// the app closes mid-spin. The paid path stores the game state so it can be restored after
-		/// the ad.
+		/// the app closes mid-spin. Both paths store the game state so it can be restored after the
+		/// spin.
 		/// </summary>
 		public void ShowVideoReward ()
 		{
@@ -150,6 +150,8 @@ namespace Obnerix
 			if (!_spinnerIsUse) {
 				/* ставим флаг что награда за рекламу уже показываеться */
 				_spinnerIsUse = true;
+				/* запоминаем текущее состояние игры, для восстановления */
+				_gameStateOnStartingVideoRewarded = MonoSingleton<GameController>.Instance.GameState;
 				/* сохраняем что колесо уже использовано */
 				SavingData.SetData ("SpinnerIsUse", 1);
 				/* заменяем кнопку нью скин на кнопку продолжить игру */
