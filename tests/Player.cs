@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -69,6 +70,59 @@ namespace Tests
             Do("wait 2", "tap PlayButton", "wait 1.5", "swipe left", "swipe left", "wait 1", "swipe down", "wait 3",
                "swipe right", "swipe right", "wait 1", "swipe down", "wait 4", "tap PauseButton", "wait 1", "tap ExitButton", "wait 3", "tap MenuButton", "wait 2");
             return this;
+        }
+
+        /// <summary>
+        /// Leaves a saved game with this board (rows from the top, as the screen shows them,
+        /// "." for an empty cell) and starts the game again: it opens paused on that board.
+        /// </summary>
+        public Player SavedGame(params string[] rows)
+        {
+            for (int row = 0; row < rows.Length; row++)
+            {
+                string[] cells = rows[rows.Length - 1 - row].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                for (int column = 0; column < cells.Length; column++)
+                {
+                    int value = cells[column] == "." ? 0 : (int)Math.Log2(int.Parse(cells[column]));
+                    SavingData.SetData("SaveBlock" + row + "_" + column, value);
+                }
+            }
+            SavingData.SetData("SaveRows", rows.Length);
+            SavingData.SetData("SaveColumns", 5);
+            SavingData.SetData("SaveContinueGame", 1);
+            SavingData.SetData("SaveIsAvailable", 1);
+            Start();
+            Do("wait 3");
+            return this;
+        }
+
+        /// <summary>
+        /// The falling block on the screen: the number it shows, its row and column.
+        /// </summary>
+        public (int number, int row, int column) Falling()
+        {
+            string screen = Screen();
+            foreach (Match row in Regex.Matches(screen, @"row (\d):(.*)"))
+            {
+                string[] cells = row.Groups[2].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                for (int column = 0; column < cells.Length; column++)
+                {
+                    if (cells[column].StartsWith("["))
+                    {
+                        return (int.Parse(cells[column].Trim('[', ']')), int.Parse(row.Groups[1].Value), column);
+                    }
+                }
+            }
+            return (0, -1, -1);
+        }
+
+        /// <summary>
+        /// The cells of a board row on the screen, "." for empty.
+        /// </summary>
+        public string[] Row(int row)
+        {
+            Match match = Regex.Match(Screen(), "row " + row + ":(.*)");
+            return match.Groups[1].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         }
 
         public void Dispose()
