@@ -14,10 +14,17 @@ namespace Heyzap
             Engine.Restarting += () => started = false;
         }
 
+        /// <summary>
+        /// Without flags in the options the SDK fetches interstitials by itself.
+        /// </summary>
         public static void Start(string publisherId, int options)
         {
             started = true;
             Console.WriteLine("[ads] SDK started (publisher " + publisherId + ")");
+            if (options == 0)
+            {
+                HZInterstitialAd.Fetch();
+            }
         }
 
         public static void ShowMediationTestSuite()

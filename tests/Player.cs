@@ -89,6 +89,8 @@ namespace Tests
             }
             SavingData.SetData("SaveRows", rows.Length);
             SavingData.SetData("SaveColumns", 5);
+            SavingData.SetData("SaveScore", 0);
+            SavingData.SetData("SaveIsRecord", 0);
             SavingData.SetData("SaveContinueGame", 1);
             SavingData.SetData("SaveIsAvailable", 1);
             Start();

@@ -628,7 +628,7 @@ namespace Obnerix
         /// </summary>
         public void OnReset()
         {
-            if (_counterAvailableNewSkin == 5)
+            if (_counterAvailableNewSkin == 4)
             {
                 _counterAvailableNewSkin = 0;
                 OnResetToShop();
