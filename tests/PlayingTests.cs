@@ -272,14 +272,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// A saved game on this board, continued from the pause menu. The run before is a fresh
-        /// one paused at once, so the saved game starts at score 0 with no record yet.
+        /// A saved game on this board, continued from the pause menu.
         /// </summary>
         static Player Playing(params string[] rows)
         {
-            Player player = new Player().PastFirstRun();
-            player.Do("tap PlayButton", "wait 1", "tap PauseButton");
-            player.SavedGame(rows);
+            Player player = new Player().PastFirstRun().SavedGame(rows);
             player.Do("tap ContinueButton", "wait 0.5");
             return player;
         }
