@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Obnerix
 {
     /// <summary>
-    /// Палитры игры, filled in the scene.
+    /// The game's palettes, filled in the scene.
     /// </summary>
     public class ColorManager : MonoSingleton<ColorManager>
     {

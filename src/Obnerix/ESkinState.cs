@@ -1,7 +1,7 @@
 namespace Obnerix
 {
     /// <summary>
-    /// Состояние скина в магазине: index into ColorManager._skinsInShop.
+    /// A skin's state in the shop: index into ColorManager._skinsInShop.
     /// </summary>
     public enum ESkinState
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Obnerix
 {
     /// <summary>
-    /// Покупка отключения рекламы through the store's billing. The purchase counts only once the
+    /// The no-ads purchase, through the store's billing. The purchase counts only once the
     /// store confirms it; the confirmation is saved, so it holds after a restart.
     /// </summary>
     public class IAPController : MonoSingleton<IAPController>

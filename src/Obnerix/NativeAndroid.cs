@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Obnerix
 {
     /// <summary>
-    /// Мост к устройству: opens pages and store pages and hands a picture to the phone's share
+    /// The bridge to the device: opens pages and store pages and hands a picture to the phone's share
     /// sheet.
     /// </summary>
     public class NativeAndroid : MonoSingleton<NativeAndroid>

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Obnerix
 {
     /// <summary>
-    /// Просьба оценить игру: offered on every _period-th check until the player has rated.
+    /// The prompt to rate the game, offered on every _period-th check until the player has rated.
     /// </summary>
     public class RateApp : MonoSingleton<RateApp>
     {
@@ -33,7 +33,7 @@ namespace Obnerix
         }
 
         /// <summary>
-        /// Кнопка "оценить": opens the store page and stops the prompts for good.
+        /// The rate button: opens the store page and stops the prompts for good.
         /// </summary>
         public void OnRate()
         {

@@ -3,7 +3,7 @@ using System;
 namespace Obnerix
 {
     /// <summary>
-    /// Сохранение незаконченной игры: the board, score, record flag and continue flag, so the game
+    /// Saves an unfinished game: the board, score, record flag and continue flag, so the game
     /// goes on after a restart.
     /// </summary>
     public class SaveGameProcess : MonoSingleton<SaveGameProcess>

@@ -1,7 +1,7 @@
 namespace Obnerix
 {
     /// <summary>
-    /// Адреса страниц и идентификаторы лидерборда, set in the scene.
+    /// Page addresses and leaderboard ids, set in the scene.
     /// </summary>
     public class URLS : MonoSingleton<URLS>
     {
