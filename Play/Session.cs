@@ -197,7 +197,7 @@ namespace Play
                 SoundController.Instance.SoundEnabled ? "on" : "off",
                 GUIController.Instance.NightMode == 0 ? "off" : string.Format("on (background {0}, board {1})", Hex(Find<Camera>("GUICamera").GetComponent<Camera>().backgroundColor), Hex(Find<UISprite>("BoardSprite").GetComponent<UISprite>().color)),
                 Private<float>(world, "_currentSpeed"),
-                world.MainBlock._sprite.mainTexture?.name);
+                world.MainBlock._sprite.mainTexture?.name ?? "-");
             Board(world);
             Transform coin = Coin.Instance.transform;
             if (Coin.Instance.IsShown)
