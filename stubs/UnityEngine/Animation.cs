@@ -49,11 +49,6 @@ namespace UnityEngine
         /// </summary>
         public string lastPlayed { get; private set; } = "";
 
-        public bool isPlaying
-        {
-            get { return _playing != null; }
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             clip.name = newName;

@@ -307,11 +307,6 @@ namespace UnityEngine
             return (float)Math.Pow(f, p);
         }
 
-        public static float Abs(float f)
-        {
-            return Math.Abs(f);
-        }
-
         public static float Clamp01(float value)
         {
             return Clamp(value, 0f, 1f);

@@ -204,11 +204,6 @@ namespace UnityEngine
             _values.Clear();
             Write();
         }
-
-        public static void Save()
-        {
-            Write();
-        }
     }
 
     public enum KeyCode
