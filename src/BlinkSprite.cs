@@ -43,8 +43,10 @@ public class BlinkSprite : MonoBehaviour {
     }
 
     public void StopBlink() {
-        // Leaves alpha at 1 so a stop never leaves the widget invisible.
+        // Leaves alpha at 1 so a stop never leaves the widget invisible; an auto-stop still
+        // waiting is dropped so it cannot stop a later blink.
         CancelInvoke();
+        StopAllCoroutines();
         if (_cachedRenderer == null) {
             _cachedRenderer = GetComponent<UIWidget>();
         }

@@ -125,10 +125,16 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
         return board;
     }
 
+    /// <summary>
+    /// The list comes a second later, as from the server.
+    /// </summary>
     public void LoadLeaderBoards()
     {
-        _loaded = true;
-        ActionLeaderboardsLoaded?.Invoke(new GooglePlayResult { IsSucceeded = true, Message = "leaderboards loaded" });
+        Later.Run(1f, () =>
+        {
+            _loaded = true;
+            ActionLeaderboardsLoaded?.Invoke(new GooglePlayResult { IsSucceeded = true, Message = "leaderboards loaded" });
+        });
     }
 
     /// <summary>

@@ -46,6 +46,10 @@ namespace Tests
 
                 pool.FreeElement(taken[6]);
                 Assert.Same(taken[6], pool.GetElement()._transform);
+
+                taken[6].GetComponent<VisualizeScore>().Show(new Vector3(200f, 400f, 0f), 8);
+                player.Do("wait 0.1");
+                Assert.Equal(new Vector3(200f, 400f, 0f), taken[6].localPosition);
             }
         }
 

@@ -200,6 +200,9 @@ namespace Tests
                 Assert.Contains("[device] open market://details?id=com.example.hop", player.Do("tap PausePromoHop"));
                 player.Do("tap ContinueButton", "wait 1", "tap PauseButton", "wait 1");
                 Assert.Contains("[device] open market://details?id=com.example.turn", player.Do("tap PausePromoTurn"));
+
+                player.Start();
+                Assert.Contains("[OnLeaderBoardsLoaded]", player.Do("wait 3"));
             }
         }
     }

@@ -185,6 +185,10 @@ namespace Tests
                 Assert.Contains("state GameOver | clip 05_GameOver", screen);
                 Assert.Contains("panels: UI, GameOver", screen);
                 Assert.Equal(".", player.Row(1)[2]);
+
+                player.Do("tap MenuButton", "wait 2", "tap PlayButton", "wait 1.5", "swipe down", "wait 0.15", "tap DebugGameOverButton", "wait 8");
+                Assert.Contains("state GameOver", player.Screen());
+                Assert.Equal(-1, player.Falling().row);
             }
         }
 

@@ -92,6 +92,9 @@ namespace Obnerix
 			if ( count > SavingData.GetData( "TotalSkins" ) ) {
 				count = SavingData.GetData( "TotalSkins" );
 			}
+			if ( count < 0 ) {
+				count = 0;
+			}
 			for ( int a = 0; a < count; a++ ) {
 				_skinElements[a].sprite.color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
 				_skinElements[a].sprite.transform.parent.GetChild( 1 ).gameObject.SetActive( false );

@@ -25,7 +25,7 @@ namespace Obnerix
 	void Awake()
 		{
 		_label = GetComponent<UILabel>();
-		// Only an empty key skips the lookup; the default key "EMPTY" is still looked up.
+		// An empty key and the placeholder "EMPTY" skip the lookup and keep the format.
 		if (_localizationKey != string.Empty)
 		{
 			Localization();
@@ -34,7 +34,10 @@ namespace Obnerix
 
 	void Localization()
 		{
-		_format = I2.Loc.ScriptLocalization.Get(_localizationKey);
+		if (_localizationKey != "EMPTY")
+			{
+			_format = I2.Loc.ScriptLocalization.Get(_localizationKey);
+			}
 		}
 
 	// Присоединяем текст

@@ -56,9 +56,8 @@ namespace Obnerix
 				GetComponent<TextMesh>().text = I2.Loc.ScriptLocalization.Get(_locolizedKey);
 			}
 
-		// Uses the device language, while the record counter checks the I2 current language, so
-		// the two can disagree.
-		if (Application.systemLanguage == SystemLanguage.Russian)
+		// Checks the I2 current language, as the record counter does, so the font matches the text.
+		if (I2.Loc.LocalizationManager.CurrentLanguage == "Russian")
 			{
 			SwitchFont(true);
 			}

@@ -33,6 +33,9 @@ namespace Obnerix
 
         bool
         _skinOpenButton, _skinSpecialButton, _patternOpenButton, _patternSpecialButton;
+
+        string
+        _skinSpecialSprite, _skinSpecialLocalize, _patternSpecialSprite, _patternSpecialLocalize;
         #endregion
 
         public override void Init()
@@ -49,12 +52,17 @@ namespace Obnerix
         {
             _skinOpenButton = isOpen;
             _skinSpecialButton = isSpecial;
-            // The icon and text change only for special items, so a non-special pick leaves the
-            // last special icon and text in place.
+            // A special pick shows its icon and text; a non-special one shows the pattern's again
+            // when the pattern is special.
             if (isSpecial)
             {
-                _spriteSpecialButton.spriteName = specialSprite;
-                _localizeSpecialButton.text = specialLocalize;
+                _spriteSpecialButton.spriteName = _skinSpecialSprite = specialSprite;
+                _localizeSpecialButton.text = _skinSpecialLocalize = specialLocalize;
+            }
+            else if (_patternSpecialButton)
+            {
+                _spriteSpecialButton.spriteName = _patternSpecialSprite;
+                _localizeSpecialButton.text = _patternSpecialLocalize;
             }
 
             UpdateButtonsState();
@@ -66,8 +74,13 @@ namespace Obnerix
             _patternSpecialButton = isSpecial;
             if (isSpecial)
             {
-                _spriteSpecialButton.spriteName = specialSprite;
-                _localizeSpecialButton.text = specialLocalize;
+                _spriteSpecialButton.spriteName = _patternSpecialSprite = specialSprite;
+                _localizeSpecialButton.text = _patternSpecialLocalize = specialLocalize;
+            }
+            else if (_skinSpecialButton)
+            {
+                _spriteSpecialButton.spriteName = _skinSpecialSprite;
+                _localizeSpecialButton.text = _skinSpecialLocalize;
             }
 
             UpdateButtonsState();

@@ -930,7 +930,7 @@ namespace Obnerix {
                 _specialButtons[i].number = _specialButtonsNumber[i];
                 SavingData.SetData(string.Format("{0}{1}", "SpecialSkin", _specialButtons[i].number), 0);
 
-                _transformSkins[_specialButtons[i].number].GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(0);
+                _transformSkins[_specialButtons[i].number].GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(_specialButtons[i].number);
                 _transformSkins[_specialButtons[i].number].GetChild(0).GetComponent<ColorizeObjectNGUI>().StartColorCoroutine();
 
             }

@@ -106,12 +106,16 @@ namespace Obnerix
             if (Authenticated)
             {
                 // The leaderboard is looked up once and cached. Test builds use the separate test
-                // leaderboard ID.
+                // leaderboard ID. Before the leaderboard list has loaded there is none, and the
+                // score is not sent.
                 if (leaderboard == null)
                 {
                     leaderboard = GooglePlayManager.Instance.GetLeaderBoard(MonoSingleton<GameController>.Instance._testBuild ? MonoSingleton<URLS>.Instance.GOOPLEPLAY_LEADERBOARD_TEST : MonoSingleton<URLS>.Instance.GOOPLEPLAY_LEADERBOARD);
                 }
-                GooglePlayManager.Instance.SubmitScoreById(leaderboard.Id, score);
+                if (leaderboard != null)
+                {
+                    GooglePlayManager.Instance.SubmitScoreById(leaderboard.Id, score);
+                }
             }
             else
             {

@@ -137,7 +137,7 @@ namespace Obnerix
             _fingerContainer.alpha = 1f;
             _fingerTweenPosition.from = _step1From;
             _fingerTweenPosition.to = _step1To;
-            _ghostBlock._transform.localPosition = new Vector3(-400, 440, 0);
+            _ghostBlock._transform.localPosition = new Vector3(400, 440, 0);
             _ghostBlock._sprite.color = MonoSingleton<ColorManager>.Instance._blockColors[0];
             _ghostBlock._sprite.mainTexture = MonoSingleton<SkinManagerNGUI>.Instance.GetSkinTexture(MonoSingleton<WorldManager>.Instance.SkinNumber);
             _ghostBlock._sprite.alpha = .5f;

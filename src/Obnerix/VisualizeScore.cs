@@ -17,10 +17,13 @@ namespace Obnerix
 	private UILabel _plusLabel;
 	private Transform _board;
 
-		// Когда спавнят новый - инициализируем
+		// Когда спавнят новый - инициализируем, если Show ещё не успел
 		public void Start()
 			{
-			Initialize();
+			if (_transform == null)
+				{
+				Initialize();
+				}
 			}
 		
 	void Initialize()

@@ -213,7 +213,7 @@ namespace Obnerix
         private void Update()
         {
             // DEBUG
-            if (Input.GetKeyDown(KeyCode.Space))
+            if (Input.GetKeyDown(KeyCode.Space) && _blocks != null)
             {
                 _blocks[_fieldHeight - 1, _fieldCenter]._value = 1;
             }
@@ -788,8 +788,8 @@ namespace Obnerix
                 }
             }
 
-            // Генерируем новый блок, если это не туториал
-            if (_gameController.GameState != EGameState.Tutorial)
+            // Генерируем новый блок, если игра идёт (не туториал и не закончена кнопкой)
+            if (_gameController.GameState == EGameState.Game || _gameController.GameState == EGameState.Pause)
             {
                 GenerateMainBlock();
             }

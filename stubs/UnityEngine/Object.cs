@@ -408,6 +408,11 @@ namespace UnityEngine
             Engine.StopCoroutines(this, methodName);
         }
 
+        public void StopAllCoroutines()
+        {
+            Engine.StopCoroutines(this, null);
+        }
+
         public void Invoke(string methodName, float time)
         {
             Engine.Invoke(this, methodName, time, 0f);
