@@ -63,9 +63,9 @@ public class OtherGames : MonoSingleton<OtherGames> {
 			Initialize ();
 		}
 			
-		foreach (TweenPosition _tP in _worldsTweenPositions) {
-			_tP.ResetToBeginning ();
-			_tP.PlayForward ();
+		foreach (TweenPosition tweenPosition in _worldsTweenPositions) {
+			tweenPosition.ResetToBeginning ();
+			tweenPosition.PlayForward ();
 		}
 
 		_audioSources [0].Play ();
@@ -94,11 +94,11 @@ public class OtherGames : MonoSingleton<OtherGames> {
 			_gatesTweenPositions [i].PlayForward ();
 		}
 
-		foreach (TweenPosition _tP in _worldsTweenPositions) {
-			_tP.ResetToBeginning ();
-			_tP.PlayForward ();
+		foreach (TweenPosition tweenPosition in _worldsTweenPositions) {
+			tweenPosition.ResetToBeginning ();
+			tweenPosition.PlayForward ();
 		}
-		StartCoroutine (SoundsController ());
+		StartCoroutine (PlaySounds ());
 		StartCoroutine (ChangeColor ());
 	}
 
@@ -140,7 +140,7 @@ public class OtherGames : MonoSingleton<OtherGames> {
 	/// <summary>
 	/// Needs at least five audio sources, since index 4 is played.
 	/// </summary>
-	IEnumerator SoundsController(){
+	IEnumerator PlaySounds(){
 		yield return new WaitForSeconds (0.43f);
 		_audioSources [1].Play ();
 		yield return new WaitForSeconds (0.08f);

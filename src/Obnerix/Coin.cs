@@ -17,7 +17,7 @@ namespace Obnerix
             get { return _sprite.alpha > 0f; }
         }
 
-        public void Spaw(Vector3 position)
+        public void Spawn(Vector3 position)
         {
             _sprite.transform.localPosition = position;
             _sprite.alpha = 1f;

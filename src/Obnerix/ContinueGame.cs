@@ -61,7 +61,7 @@ namespace Obnerix
 			GUIAnimator.Instance.GameOverContinue ();
 			_cyclesCounter = _cycles;
 			_counterLabel.text = _cyclesCounter.ToString ();
-			yield return new WaitForSeconds (GUIAnimator.Instance.ClipLeght("05_GameOverContinue"));
+			yield return new WaitForSeconds (GUIAnimator.Instance.ClipLength("05_GameOverContinue"));
 
 			_mainPanel.alpha = 1f;
 
@@ -103,7 +103,7 @@ namespace Obnerix
 		public void AfterShowVideo(bool reward) {
 			if (reward) {
 				HidePanel ();
-				WorldManager.Instance.ContinueGameAfterVodeo ();
+				WorldManager.Instance.ContinueGameAfterVideo ();
 				GUIAnimator.Instance.Continue ();
 				GUIGameOver.Instance.ResetInterstetialCounter ();
 			} else {

@@ -30,7 +30,7 @@ namespace Obnerix
 		UIInput _speedAdditionValueInput;
 
 		public const string FIELD_COLUMNS = "FieldColumns";
-		public const string FIELD_ROWSS = "FieldROWS";
+		public const string FIELD_ROWS = "FieldROWS";
 		public const string SPEED_INITIAL = "SpeedInitial";
 		public const string SPEED_INCREASE_START = "SpeedIncreaseStart";
 		public const string SPEED_INCREASE_STEPS = "SpeedIncreaseSteps";
@@ -77,7 +77,7 @@ namespace Obnerix
 			_fieldColumns = InitialVariables._fieldColumns;
 			SavingData.SetData( FIELD_COLUMNS, _fieldColumns );
 			_fieldRows = InitialVariables._fieldRows;
-			SavingData.SetData( FIELD_ROWSS, _fieldRows );
+			SavingData.SetData( FIELD_ROWS, _fieldRows );
 			_speedInitial = InitialVariables._speedInitial;
 			SavingData.SetData( SPEED_INITIAL, _speedInitial );
 			_speedIncreaseStart = InitialVariables._speedIncreaseStart;
@@ -96,7 +96,7 @@ namespace Obnerix
 			_fieldColumns = SavingData.GetData( FIELD_COLUMNS );
 			_fieldColumnsInput.value = _fieldColumns.ToString();
 			MonoSingleton<WorldManager>.Instance.FieldColumns = _fieldColumns;
-			_fieldRows = SavingData.GetData( FIELD_ROWSS );
+			_fieldRows = SavingData.GetData( FIELD_ROWS );
 			_fieldRowsInput.value = _fieldRows.ToString();
 			MonoSingleton<WorldManager>.Instance.FieldRows = _fieldRows;
 			_speedInitial = SavingData.GetFloatData( SPEED_INITIAL );
@@ -149,7 +149,7 @@ namespace Obnerix
 			} catch ( System.Exception ) {
 				return;
 			}
-			SavingData.SetData( FIELD_ROWSS, _fieldRows );
+			SavingData.SetData( FIELD_ROWS, _fieldRows );
 			MonoSingleton<WorldManager>.Instance.FieldRows = _fieldRows;
 		}
 

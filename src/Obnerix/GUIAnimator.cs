@@ -177,7 +177,7 @@ namespace Obnerix
 		}
 
 	// Возвращает длину анимации по имени
-	public float ClipLeght(string clipName)
+	public float ClipLength(string clipName)
 		{
 		return _guiAnimation.GetClip(clipName).length;
 		}
@@ -207,7 +207,7 @@ namespace Obnerix
 		_guiAnimation.Play(_playGameClip.name);
 		}
 
-	public void PlayTutirial()
+	public void PlayTutorial()
 		{
 		_guiAnimation.Play(_playTutorialClip.name);
 		}
@@ -273,7 +273,7 @@ namespace Obnerix
 		_guiAnimation.Play(_presentClip.name);
 		// The delay is the length of the clip looked up by its literal name, not of _presentClip,
 		// so that name must stay registered on the Animation component.
-		Invoke("EventGetCointPresent", ClipLeght("13_Present"));
+		Invoke("EventGetCointPresent", ClipLength("13_Present"));
 		}
 
 	public void AfterPresent()
@@ -390,7 +390,7 @@ namespace Obnerix
 
 	public void EventVideoRewarded()
 		{
-		VideoReward.Instance.RewarVideo();
+		VideoReward.Instance.RewardVideo();
 		}
 
 	public void EventShareRewardAction()
@@ -400,7 +400,7 @@ namespace Obnerix
 
 	public void EventVideoRewardedInMenu()
 		{
-		VideoReward.Instance.RewarVideo();
+		VideoReward.Instance.RewardVideo();
 		}
 
 	public void EventInMainMenu()

@@ -332,7 +332,7 @@ namespace Obnerix
                         SoundController.Instance.PlayClip(9);
                         // The tutorial plays the sound but skips the share, crown and best-score
                         // animation.
-                        if (!_isTutotialGame)
+                        if (!_isTutorialGame)
                         {
                             _cameraShareButton.StartBlink(2f);
                             _crownBestScore.StartBlink(2f);
@@ -498,7 +498,7 @@ namespace Obnerix
             }
         }
 
-        private bool _isTutotialGame;
+        private bool _isTutorialGame;
 
         public void ShowCrossAds()
         {
@@ -569,13 +569,13 @@ namespace Obnerix
                 Tutorial.Instance.StartTutorial();
                 _guiAnimator.FirstPlayGameNormal();
                 HideHelp();
-                _isTutotialGame = true;
+                _isTutorialGame = true;
             }
             else
             {
                 ShowHelp();
                 _guiAnimator.PlayGameNormal();
-                _isTutotialGame = false;
+                _isTutorialGame = false;
             }
         }
 
@@ -589,13 +589,13 @@ namespace Obnerix
                 Tutorial.Instance.StartTutorial();
                 _guiAnimator.FirstPlayGameFromShop();
                 HideHelp();
-                _isTutotialGame = true;
+                _isTutorialGame = true;
             }
             else
             {
                 ShowHelp();
                 _guiAnimator.CloseShopPlayGame();
-                _isTutotialGame = false;
+                _isTutorialGame = false;
             }
         }
 
@@ -607,11 +607,11 @@ namespace Obnerix
         {
             Score = 0;
             _scoresLabel.SetText(Score);
-            _isTutotialGame = true;
+            _isTutorialGame = true;
             SavingData.SetData("FirstRun", 1);
             WorldManager.Instance.StartGame();
             Tutorial.Instance.StartTutorial();
-            _guiAnimator.PlayTutirial();
+            _guiAnimator.PlayTutorial();
             HideHelp();
             SavingData.SetData("FirstRun", 0);
         }
@@ -644,7 +644,7 @@ namespace Obnerix
                 SkinManagerNGUI.Instance.PrepareNewSkinAfterGameOver();
                 // The random skin switch waits for part of the game-over-to-menu clip (see
                 // SwitchToRandomSkin).
-                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLeght("06_GameOverToMenu")));
+                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLength("06_GameOverToMenu")));
             }
             else
             {
@@ -665,7 +665,7 @@ namespace Obnerix
             {
                 _availableNewSkinTweenAlpha.Toggle();
                 SkinManagerNGUI.Instance.PrepareNewSkinAfterGameOver();
-                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLeght("06_GameOverToShop")));
+                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLength("06_GameOverToShop")));
             }
 
             _bestScoresFlag = false;
@@ -743,7 +743,7 @@ namespace Obnerix
             if (GUIGameOver.Instance.NewSkinAvailable)
             {
                 SkinManagerNGUI.Instance.PrepareNewSkinAfterGameOver();
-                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLeght("09_OpenShop")));
+                StartCoroutine(SwitchToRandomSkin(_guiAnimator.ClipLength("09_OpenShop")));
             }
             else
             {

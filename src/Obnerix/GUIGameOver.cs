@@ -250,7 +250,7 @@ public class GUIGameOver : MonoSingleton<GUIGameOver> {
             MonoSingleton<SoundController>.Instance.SoundEnabled = false;
             // Sound is muted while the hop panel plays and restored after the 05_GameOver clip
             // length.
-            Invoke("SwitchSound", MonoSingleton<GUIAnimator>.Instance.ClipLeght("05_GameOver"));
+            Invoke("SwitchSound", MonoSingleton<GUIAnimator>.Instance.ClipLength("05_GameOver"));
         }
     }
 

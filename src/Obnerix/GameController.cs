@@ -97,11 +97,11 @@ namespace Obnerix
 		/// </summary>
 		string generateEmptySkinsList ()
 		{
-			string temp = "1";
+			string skins = "1";
 			for ( int a = 1; a < _totalSkins; a++ ) {
-				temp = string.Format( "{0},0", temp );
+				skins = string.Format( "{0},0", skins );
 			}
-			return temp;
+			return skins;
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Obnerix
 		TweenScale _shareButtonTweenScale;
 		TweenScale _shareRewardButtonTweenScale;
 		TweenScale _shareTextureTweenScale;
-		UIWidget _spinnerwiWidget;
+		UIWidget _spinnerWidget;
 
 		[SerializeField]
 		UITexture _shareTexture;
@@ -57,12 +57,12 @@ namespace Obnerix
 			_shareTextureTweenScale = _sharePanel.transform.GetChild (2).GetComponent<TweenScale> ();
 			_shareButtonTweenScale = _sharePanel.transform.GetChild (3).GetComponent<TweenScale> ();
 			_shareRewardButtonTweenScale = _sharePanel.transform.GetChild (4).GetComponent<TweenScale> ();
-			_spinnerwiWidget = _sharePanel.transform.GetChild (5).GetComponent<UISprite> ();
+			_spinnerWidget = _sharePanel.transform.GetChild (5).GetComponent<UISprite> ();
 
-			StartCoroutine (Postinitialize ());
+			StartCoroutine (PostInitialize ());
 		}
 
-		IEnumerator Postinitialize() {
+		IEnumerator PostInitialize() {
 			// Waits so the camera rect and pixel size are settled before the capture buffers are
 			// sized from them.
 			yield return new WaitForSeconds (0.5f);
@@ -79,12 +79,12 @@ namespace Obnerix
 
 
 			// The show objects are switched on for one frame and then off again.
-			foreach (GameObject _go in _showObjects) {
-				_go.SetActive (true);
+			foreach (GameObject go in _showObjects) {
+				go.SetActive (true);
 			}
 			yield return new WaitForEndOfFrame ();
-			foreach (GameObject _go in _showObjects) {
-				_go.SetActive (false);
+			foreach (GameObject go in _showObjects) {
+				go.SetActive (false);
 			}
 		}
 
@@ -115,11 +115,11 @@ namespace Obnerix
 			_guiCamera.targetTexture = _renderTexture;
 
 
-			foreach (GameObject _go in _hiddenObjects) {
-				_go.SetActive (false);
+			foreach (GameObject go in _hiddenObjects) {
+				go.SetActive (false);
 			}
-			foreach (GameObject _go in _showObjects) {
-				_go.SetActive (true);
+			foreach (GameObject go in _showObjects) {
+				go.SetActive (true);
 			}
 
 			if (GUIController.Instance.IsRecord) {
@@ -150,12 +150,12 @@ namespace Obnerix
 			_guiCamera.targetTexture = null;
 			_guiCamera.rect = _guiCameraOriginal;
 
-			foreach (GameObject _go in _hiddenObjects) {
-				_go.SetActive (true);
+			foreach (GameObject go in _hiddenObjects) {
+				go.SetActive (true);
 			}
 
-			foreach (GameObject _go in _showObjects) {
-				_go.SetActive (false);
+			foreach (GameObject go in _showObjects) {
+				go.SetActive (false);
 			}
 
 			if (shareImmediately) {
@@ -188,11 +188,11 @@ namespace Obnerix
 
 			NativeShare ();
 
-			_spinnerwiWidget.alpha = 1f;
+			_spinnerWidget.alpha = 1f;
 			// This wait depends on the share button's delay being longer than the texture tween
 			// duration plus 0.6 s; otherwise it is zero or negative and the spinner barely shows.
 			yield return new WaitForSeconds (_shareButtonTweenScale.delay - _shareTextureTweenScale.duration - 0.6f);
-			_spinnerwiWidget.alpha = 0f;
+			_spinnerWidget.alpha = 0f;
 		}
 
 		IEnumerator ShowShareReward() {
@@ -236,12 +236,12 @@ namespace Obnerix
 			_shareRewardButtonTweenScale.transform.GetChild (1).gameObject.SetActive(true);
 			NativeShare ();
 
-			_spinnerwiWidget.alpha = 1f;
+			_spinnerWidget.alpha = 1f;
 			yield return new WaitForSeconds (_shareButtonTweenScale.delay - _shareTextureTweenScale.duration - 0.6f);
 			_closeButtonTweenScale.value = Vector3.zero;
 			_shareRewardButtonTweenScale.ResetToBeginning ();
 			_shareRewardButtonTweenScale.PlayForward ();
-			_spinnerwiWidget.alpha = 0f;
+			_spinnerWidget.alpha = 0f;
 		}
 
 

@@ -10,7 +10,7 @@ namespace Obnerix {
     public class SkinManagerNGUI : MonoSingleton<SkinManagerNGUI> {
         public bool IgnoreSkinCenterOnChild { get; set; }
         public bool IsSpinnerButton { get; set; }
-        public bool _soundEnabledOnCenterOfChield { get; set; }
+        public bool _soundEnabledOnCenterOfChild { get; set; }
 
         [SerializeField]
         [Comment("Стиль кролла скинов (отмечен - зацикленный, не отмечен - от начала к концу)", CommentType.Info)]
@@ -364,7 +364,7 @@ namespace Obnerix {
                 _taPlayButton.PlayReverse();
                 _taSpecialButton.value = 0f;
                 _taLockButton.value = 1f;
-                SwitshBigButtons();
+                SwitchBigButtons();
                 SetInfoSkin(int.Parse(_centerOnChild.centeredObject.name));
                 _randomSkinLabel.alpha = 0f;
                 _skinInfoProgressLabel.alpha = 1f;
@@ -401,7 +401,7 @@ namespace Obnerix {
                 return;
             }
 
-            SpecialButton _special;
+            SpecialButton special;
 
             _numberCurrentSkin = int.Parse(go.name);
 
@@ -438,15 +438,15 @@ namespace Obnerix {
                         _currentSkin = _numberCurrentSkin;
                     } else {
                         for (int i = 0; i < _specialButtons.Length; i++) {
-                            _special = _specialButtons[i];
+                            special = _specialButtons[i];
 
                             // A locked special skin shows its own button colour, sprite and
                             // localized title. It returns early, so _numberOldSkin is set here as
                             // well.
-                            if (_special != null && _special.number == _numberCurrentSkin) {
-                                _spriteSpecialButton.spriteName = _special.spriteName;
-                                _spriteBodySpecialButton.defaultColor = _spriteBodySpecialButton.hover = _spriteBodySpecialButton.pressed = _specialButtonColors[_special.id];
-                                _localizeSpecialButton.text = ScriptLocalization.Get(_special.localizeKey);
+                            if (special != null && special.number == _numberCurrentSkin) {
+                                _spriteSpecialButton.spriteName = special.spriteName;
+                                _spriteBodySpecialButton.defaultColor = _spriteBodySpecialButton.hover = _spriteBodySpecialButton.pressed = _specialButtonColors[special.id];
+                                _localizeSpecialButton.text = ScriptLocalization.Get(special.localizeKey);
 
                                 _taPlayButton.PlayReverse();
                                 _taSpecialButton.value = 1f;
@@ -466,7 +466,7 @@ namespace Obnerix {
                         _taSpecialButton.value = 0f;
                         _taLockButton.value = 1f;
 
-                        SwitshBigButtons();
+                        SwitchBigButtons();
 
                         SetInfoSkin(_numberCurrentSkin);
                         _randomSkinLabel.alpha = 0f;
@@ -486,7 +486,7 @@ namespace Obnerix {
         /// When no coin unlock is possible, the reward-video and spinner buttons take turns on each
         /// call by flipping IsSpinnerButton.
         /// </summary>
-        public void SwitshBigButtons() {
+        public void SwitchBigButtons() {
             if (!CheckNewSkin()) {
                 _unlockNewSkinButton.alpha = 0f;
                 if (!IsSpinnerButton) {
@@ -521,8 +521,8 @@ namespace Obnerix {
         private void SetInfoSkin(int skinNumber) {
             _skinInfoProgressLabel.text = _priceForAllSkins.ToString();
 
-            foreach (UITexture _previewSprite in _previewSprites) {
-                _previewSprite.mainTexture = _skinTextures[skinNumber];
+            foreach (UITexture previewSprite in _previewSprites) {
+                previewSprite.mainTexture = _skinTextures[skinNumber];
             }
         }
 
@@ -785,7 +785,7 @@ namespace Obnerix {
         }
 
         public void OpenNewSkin() {
-            _soundEnabledOnCenterOfChield = false;
+            _soundEnabledOnCenterOfChild = false;
 
             if (SavingData.GetData("Coins") >= getPriceSkin()) {
 
@@ -841,7 +841,7 @@ namespace Obnerix {
 
 
         public void OpenSkinsMenu() {
-            _soundEnabledOnCenterOfChield = false;
+            _soundEnabledOnCenterOfChild = false;
 
             SelectOldSkin();
 
@@ -851,7 +851,7 @@ namespace Obnerix {
 
         private IEnumerator AfterOpenSkinMenu() {
             yield return new WaitForSeconds(1f);
-            _soundEnabledOnCenterOfChield = true;
+            _soundEnabledOnCenterOfChild = true;
         }
 
 
@@ -901,16 +901,16 @@ namespace Obnerix {
 
             // Marks every locked special skin as opened in saved data and stops its flicker, then
             // rebuilds the open list from saved data with the counter reset to 0.
-            foreach (SpecialButton _special in _specialButtons) {
-                if (_special.number == -1) {
+            foreach (SpecialButton special in _specialButtons) {
+                if (special.number == -1) {
                     continue;
                 }
 
-                SavingData.SetData(string.Format("{0}{1}", "SpecialSkin", _special.number), 1);
+                SavingData.SetData(string.Format("{0}{1}", "SpecialSkin", special.number), 1);
 
-                _transformSkins[_special.number].GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(_special.number);
-                _transformSkins[_special.number].GetChild(0).GetComponent<ColorizeObjectNGUI>().StopColorCoroutine();
-                _special.number = -1;
+                _transformSkins[special.number].GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(special.number);
+                _transformSkins[special.number].GetChild(0).GetComponent<ColorizeObjectNGUI>().StopColorCoroutine();
+                special.number = -1;
             }
 
             _taSpecialButton.gameObject.SetActive(false);

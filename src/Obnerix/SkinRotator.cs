@@ -18,14 +18,14 @@ namespace Obnerix
 		_skinLabel = transform.GetChild(0).GetComponent<UILabel>();
 		_totalSkins = SavingData.GetData("TotalSkins");
 		_colorManager = ColorManager.Instance;
-		StartCoroutine(ScinRotatorCoroutine());
+		StartCoroutine(SkinRotatorCoroutine());
 		}
 
 	/// <summary>
 	/// Every 0.56 s it shows the next skin with a random value from 2 to 256, never the same value
 	/// twice in a row.
 	/// </summary>
-	IEnumerator ScinRotatorCoroutine()
+	IEnumerator SkinRotatorCoroutine()
 		{
 		_wfs = new WaitForSeconds(_delay);
 		int counter = 1;

@@ -38,9 +38,9 @@ namespace Obnerix
 		{
 		_delayerWaitForSeconds = new WaitForSeconds(_delay);
 		
-		foreach (UISprite buffer in _diamondSprites)
+		foreach (UISprite sprite in _diamondSprites)
 			{
-			buffer.color = Color.clear;
+			sprite.color = Color.clear;
 			}
 		
 		// Started by name, so it can also be stopped by the same name.

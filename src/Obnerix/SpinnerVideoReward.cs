@@ -32,7 +32,7 @@ namespace Obnerix
 		float _spinnerCurrentSpeedFast;
 		float _spinnerCurrentSpeed;
 		float speedUpValue;
-		float _spinnerRorateDirection;
+		float _spinnerRotateDirection;
 		float _spinnerTimeRotation;
 		float _currentSpinnerSoundPitch;
 		bool _spinnerIsRotate;
@@ -86,7 +86,7 @@ namespace Obnerix
 			/* заполняет лейблы случайными числами по временной таблице */
 			FillRewardLabels ();
 			/* получаем напрвление вращения указателя */
-			_spinnerRorateDirection = Random.Range (0, 100) > 50 ? 1 : -1;
+			_spinnerRotateDirection = Random.Range (0, 100) > 50 ? 1 : -1;
 		}
 		public void HideMenu ()
 		{
@@ -131,7 +131,7 @@ namespace Obnerix
 			_labelAfterPrice.alpha = 0f;
 			_gameobjectReEarnButton.SetActive (false);
 			/* случайным обазом определяем напраление вращения указателя */
-			_spinnerRorateDirection = Random.Range (0, 100) > 50 ? 1 : -1;
+			_spinnerRotateDirection = Random.Range (0, 100) > 50 ? 1 : -1;
 			/* устанавлиаем произвольный стартовый поворот указателя */
 			_spinnerTransform.Rotate (0f, 0f, Random.Range (0f, 360f));
 			/* устанавливаем текущую скорость = 0 */
@@ -241,7 +241,7 @@ namespace Obnerix
 					_spinnerCurrentSpeed = _spinnerCurrentSpeedFast;
 				}
 				/* разворачиваем угловой указатель */
-				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRorateDirection);
+				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRotateDirection);
 				/* выделяем активный сектор по позиции указателя */
 				ColorizeSector ();
 				/* сервисные таймауты для хождения цикла */
@@ -255,7 +255,7 @@ namespace Obnerix
 			/* процесс разворота указателя, зависит от случайного времени */
 			while (timer < _spinnerTimeRotation) {
 				/* разворачиваем угловой указатель */
-				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeedFast * _spinnerRorateDirection);
+				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeedFast * _spinnerRotateDirection);
 				/* выделяем активный сектор по позиции указателя */
 				ColorizeSector ();
 				/* сервисные таймауты для хождения цикла */
@@ -267,7 +267,7 @@ namespace Obnerix
 			/* процесс замедления спинера */
 			while (_spinnerCurrentSpeed > 0f) {
 				/* разворачиваем угловой указатель */
-				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRorateDirection);
+				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRotateDirection);
 				/* выделяем активный сектор по позиции указателя */
 				ColorizeSector ();
 				/* сервисные таймауты для хождения цикла */
@@ -303,16 +303,16 @@ namespace Obnerix
 			/* запускаем анимацию затемнения спинера */
 			_fadeSpinnerSprite.PlayForward ();
 			/* процесс генерации монет с епохой спуска */
-			MonoSingleton<CrystallManager>.Instance.CreateCrystalls (AfterRewarVideo, _videoRewardValue, _spinnerTransform.position, 15);
+			MonoSingleton<CrystallManager>.Instance.CreateCrystalls (AfterRewardVideo, _videoRewardValue, _spinnerTransform.position, 15);
 		}
 		/// <summary>
 		/// Finishes a spin: restores the game state saved before the ad and clears the flags so
 		/// another spin can start.
 		/// </summary>
-		public void AfterRewarVideo ()
+		public void AfterRewardVideo ()
 		{
 			/* перемешетили большие кнопки */
-			MonoSingleton<SkinManagerNGUI>.Instance.SwitshBigButtons ();
+			MonoSingleton<SkinManagerNGUI>.Instance.SwitchBigButtons ();
 			/* запускаем анимацию уехавшего указателя */
 			MonoSingleton<GUIAnimator>.Instance.AfterSpinner ();
 			/* восстановили игровому процессу прежнее состояние */
@@ -334,7 +334,7 @@ namespace Obnerix
 			/* Метод поворачивает спинер до конца */
 			while (true) {
 				/* разворачиваем угловой указатель */
-				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRorateDirection);
+				_spinnerTransform.Rotate (0f, 0f, _spinnerCurrentSpeed * _spinnerRotateDirection);
 				/* выделяем активный сектор по позиции указателя */
 				ColorizeSector ();
 				/* сервисный таймаут для хождения цикла */

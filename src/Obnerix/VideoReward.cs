@@ -69,15 +69,15 @@ namespace Obnerix
 				StartCoroutine (AfterVideoIncomplete ());
 			}
 		}
-		public void RewarVideo ()
+		public void RewardVideo ()
 		{
 			/* процесс генерации монет с епохой спуска */
-			MonoSingleton<CrystallManager>.Instance.CreateCrystalls (AfterRewarVideo, _videoRewardValue, _buttonTransform.position, 15);
+			MonoSingleton<CrystallManager>.Instance.CreateCrystalls (AfterRewardVideo, _videoRewardValue, _buttonTransform.position, 15);
 			/* фиксируем новуое значение */
 			_videoRewardValue = Mathf.Clamp (_videoRewardValue - _videoRewardStep, _videoRewardMin, _videoRewardMax);
 			SavingData.SetData ("VideoReward", _videoRewardValue);
 		}
-		public void AfterRewarVideo ()
+		public void AfterRewardVideo ()
 		{
 			/* после получения вознаграждение за просмотр видео */
 			if (_gameStateOnStartingVideoRewarded == EGameState.GameOver) {
@@ -87,7 +87,7 @@ namespace Obnerix
 				MonoSingleton<GUIGameOver>.Instance.ReplaceNewSkinButton ();
 			} else if (_gameStateOnStartingVideoRewarded == EGameState.Menu) {
 				/* перемешетили большие кнопки */
-				MonoSingleton<SkinManagerNGUI>.Instance.SwitshBigButtons ();
+				MonoSingleton<SkinManagerNGUI>.Instance.SwitchBigButtons ();
 				/* запускаем анимацию уехавшего магазина с нижней кнопкой */
 				MonoSingleton<GUIAnimator>.Instance.AfterVideoRewardedInMenu ();
 			}

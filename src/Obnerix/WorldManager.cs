@@ -198,7 +198,7 @@ namespace Obnerix
         private Color _guiColor1;
         private Color _guiColor2;
         private bool _isTutorialGame; // проерка, что игра туториал
-        private float _blockTweePositionDuration = 0.1f; // длительность твина позиции блока
+        private float _blockTweenPositionDuration = 0.1f; // длительность твина позиции блока
         private int _counterDropBlocks; // внутренняя переменная - для рекламного баннера
 
         // Отдельные проверки
@@ -782,7 +782,7 @@ namespace Obnerix
                     // below y = 1000, rows 0 to 4.
                     if (_coinPosition.y < (_fieldHeight - 2) * 200)
                     {
-                        MonoSingleton<Coin>.Instance.Spaw(_coinPosition);
+                        MonoSingleton<Coin>.Instance.Spawn(_coinPosition);
                         _coinOnField = true;
                     }
                 }
@@ -905,7 +905,7 @@ namespace Obnerix
                 StartCoroutine(SetPivotOnBlock(_blocks[row, column]));
 
                 _blocks[row, column]._tweenScale.from = _scaleBlockCollect;
-                _blocks[row, column]._tweenPosition.duration = _blockTweePositionDuration;
+                _blocks[row, column]._tweenPosition.duration = _blockTweenPositionDuration;
                 // The grow-in waits for the absorbed blocks to finish sliding in.
                 _blocks[row, column]._tweenScale.delay = _blocks[row, column]._tweenPosition.duration;
                 _blocks[row, column]._tweenScale.ResetToBeginning();
@@ -964,7 +964,7 @@ namespace Obnerix
                 StartCoroutine(SetPivotOnBlock(_blocks[row, column]));
 
                 _blocks[row, column]._tweenScale.from = _scaleBlockCollect;
-                _blocks[row, column]._tweenPosition.duration = _blockTweePositionDuration;
+                _blocks[row, column]._tweenPosition.duration = _blockTweenPositionDuration;
                 _blocks[row, column]._tweenScale.delay = _blocks[row, column]._tweenPosition.duration;
                 _blocks[row, column]._tweenScale.ResetToBeginning();
                 _blocks[row, column]._tweenScale.PlayForward();
@@ -988,7 +988,7 @@ namespace Obnerix
             if (value == 0)
             {
                 _blocks[row, column]._inMove = false;
-                _blocks[row, column]._tweenPosition.duration = _blockTweePositionDuration;
+                _blocks[row, column]._tweenPosition.duration = _blockTweenPositionDuration;
                 _blocks[row, column]._tweenPosition.from = _blocks[row, column]._initialPosition;
                 _blocks[row, column]._tweenPosition.to = endPosition;
                 StartCoroutine(HideBlock(_blocks[row, column]));
@@ -1123,7 +1123,7 @@ namespace Obnerix
                             _blocks[row, column]._tweenPosition.PlayForward();
                             // Later scans use longer tweens so blocks falling farther take longer:
                             // 0.1 s per row at the default slide time.
-                            _blocks[row, column]._tweenPosition.duration = _blockTweePositionDuration * counterMove;
+                            _blocks[row, column]._tweenPosition.duration = _blockTweenPositionDuration * counterMove;
 
                             // The landing sound plays once per scan, not once per block.
                             if (_soundDownIsPlay == false)
@@ -1358,7 +1358,7 @@ namespace Obnerix
         /// <summary>
         /// Продолжаем игру с Continue popup'а
         /// </summary>
-        public void ContinueGameAfterVodeo()
+        public void ContinueGameAfterVideo()
         {
             // Удаляем три верхние строки
             for (int row = _fieldHeight - 3; row < _fieldHeight; row++)
