@@ -58,7 +58,7 @@ public class ColorizeObjectNGUI : MonoBehaviour {
         // An empty shared list would make the first indexing throw.
         var counterMax = MonoSingleton<ColorManager>.Instance._flicker.Length;
         while (true) {
-            _sprite.color =(Color) MonoSingleton<ColorManager>.Instance._flicker[counter];
+            _sprite.color = MonoSingleton<ColorManager>.Instance._flicker[counter];
             counter++;
             if (counter >= counterMax) {
                 counter = 0;

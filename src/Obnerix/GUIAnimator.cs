@@ -120,10 +120,6 @@ namespace Obnerix
 	private GUIController _guiController;
 	private SoundController _soundController;
 
-  public GUIAnimator()
-  {
-  }
-
 		
 
 	void Start()			

@@ -71,11 +71,9 @@ namespace Obnerix
 			shareTexture = new Texture2D (_guiCamera.pixelWidth, _guiCamera.pixelHeight, TextureFormat.RGB24, false);
 			_shareTexture.mainTexture = shareTexture;
 
-			int yHeight = shareTexture.height;
-
 			// Keeps the preview at the capture's aspect ratio, e.g. a 1080x1920 capture at height
 			// 400 gives width 225.
-			_shareTexture.width = (int) (_shareTexture.height * ((float)shareTexture.width / (float)yHeight));
+			_shareTexture.width = (int) (_shareTexture.height * ((float)shareTexture.width / shareTexture.height));
 
 
 			// The show objects are switched on for one frame and then off again.

@@ -62,7 +62,7 @@ namespace Obnerix
 		}
 
 		public void RewardShareAction() {
-			CrystallManager.Instance.CreateCrystalls (AfterRewardShareAction, _shareRewardValue, (Vector2)_buttonPosition, 15);
+			CrystallManager.Instance.CreateCrystalls (AfterRewardShareAction, _shareRewardValue, _buttonPosition, 15);
 			// With the defaults, payouts go 40, 35, 30 and down to 5, then stay at 5.
 			_shareRewardValue = Mathf.Clamp (_shareRewardValue - _shareRewardStep, _shareRewardMin, _shareRewardMax);
 			SavingData.SetData ("ShareReward", _shareRewardValue);

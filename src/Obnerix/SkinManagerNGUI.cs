@@ -180,7 +180,7 @@ namespace Obnerix {
             MonoSingleton<WorldManager>.Instance.SkinNumber = skinNumber;
 
             _scrollView = _skinParent.parent.GetComponent<UIScrollView>();
-            _scrollView.onStoppedMoving += new UIScrollView.OnDragNotification(StoppedMoving);
+            _scrollView.onStoppedMoving += StoppedMoving;
             _centerOnChild = _skinParent.GetComponent<UICenterOnChild>();
 
             // The wait lets the wrap content lay out the new children before centering; centering
@@ -239,7 +239,7 @@ namespace Obnerix {
 
             for (int i = 0; i < _totalSkins; i++) {
 
-                Transform skin = Instantiate(_skinClone) as Transform;
+                Transform skin = Instantiate(_skinClone);
                 // The name doubles as the index: ManualCenterOnChildSkin and SelectSkinFromButton
                 // parse it back with int.Parse, so it must stay purely numeric.
                 skin.name = i.ToString("00");
@@ -324,7 +324,7 @@ namespace Obnerix {
             // This extra entry is named after _totalSkins, so choosing it yields number ==
             // _totalSkins, which SelectSkin and ManualCenterOnChildSkin treat as "pick a random
             // open skin". It reuses the last texture in _skinTextures and is always shown open.
-            Transform skin2 = Instantiate(_skinClone) as Transform;
+            Transform skin2 = Instantiate(_skinClone);
             skin2.name = _totalSkins.ToString("00");
             skin2.parent = _skinParent;
             skin2.localScale = Vector3.one;
@@ -648,9 +648,7 @@ namespace Obnerix {
 
 
         public bool CheckNewSkinAfterAddGold() {
-            bool open = CheckNewSkin();
-
-            return open;
+            return CheckNewSkin();
         }
 
 

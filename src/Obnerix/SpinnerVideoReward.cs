@@ -164,7 +164,7 @@ namespace Obnerix
 				/* запоминаем текущее состояние игры, для восстановления */
 				_gameStateOnStartingVideoRewarded = MonoSingleton<GameController>.Instance.GameState;
 				/* запускаем показ видео за вознаграждение */
-				MonoSingleton<AdsController>.Instance.ShowVideoReward (new AdsController.Callback (AfterVideoReward));
+				MonoSingleton<AdsController>.Instance.ShowVideoReward (AfterVideoReward);
 			}
 		}
 		/// <summary>
@@ -349,18 +349,14 @@ namespace Obnerix
 			_spinnerSectorSprites [_spinnerSector].color = _spinnerSectorColors [_spinnerSector];
 			/* если сектор в правом соседстве от нулевого, то выполняем незамысловаты шаг */
 			int tmpSector = _spinnerSector - 1 < 0 ? 11 : _spinnerSector - 1;
-			Color color = _guiColor1;
 			/* если сектор к наивысшему нужно выполнить дополниетлный шаг */
-			_spinnerSectorSprites [(_spinnerSector + 1 > 11) ? 0 : _spinnerSector + 1].color = color;
-			_spinnerSectorSprites [tmpSector].color = color;
+			_spinnerSectorSprites [(_spinnerSector + 1 > 11) ? 0 : _spinnerSector + 1].color = _guiColor1;
+			_spinnerSectorSprites [tmpSector].color = _guiColor1;
 			/* раскрашиваем лейблы цен */
 			_priceRevardLabels [_spinnerSector].color = Color.white;
-			/* если сектор в правом соседстве от нулевого, то выполняем незамысловаты шаг */
-			tmpSector = (_spinnerSector - 1 < 0) ? 11 : _spinnerSector - 1;
-			color = _guiColor2;
 			/* если сектор к наивысшему нужно выполнить дополниетлный шаг */
-			_priceRevardLabels [(_spinnerSector + 1 > 11) ? 0 : _spinnerSector + 1].color = color;
-			_priceRevardLabels [tmpSector].color = color;
+			_priceRevardLabels [(_spinnerSector + 1 > 11) ? 0 : _spinnerSector + 1].color = _guiColor2;
+			_priceRevardLabels [tmpSector].color = _guiColor2;
 			/* воспроизводим коротенький щелчок при переходе */
 			if (_spinnerIsRun && _spinnerSector != _spinnerOldSector) {
 				_spinnerOldSector = _spinnerSector;

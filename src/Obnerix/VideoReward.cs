@@ -45,7 +45,7 @@ namespace Obnerix
 				_gameStateOnStartingVideoRewarded = MonoSingleton<GameController>.Instance.GameState;
 				// Remembers which button was pressed so crystals fly from that spot.
 				_buttonTransform = UIButton.current.transform;
-				MonoSingleton<AdsController>.Instance.ShowVideoReward (new AdsController.Callback (AfterShowVideo));
+				MonoSingleton<AdsController>.Instance.ShowVideoReward (AfterShowVideo);
 			} else {
 				_videoNotReady.ResetToBeginning ();
 				_videoNotReady.PlayForward ();

@@ -1021,8 +1021,7 @@ namespace Obnerix
         /// </summary>
         private IEnumerator ChangeValueOnMarkBlock(Block block, int value)
         {
-            float delay = block._tweenScale.duration * 0.666f;
-            yield return new WaitForSeconds(delay);
+            yield return new WaitForSeconds(block._tweenScale.duration * 0.666f);
             VisualizeScore vs = (VisualizeScore)PoolCollection.GetPool(EPoolType.VisualizeScore).GetElement()._script;
             // The score uses block._value, already raised by the merge, so merging into value 5
             // scores 32.
@@ -1058,8 +1057,7 @@ namespace Obnerix
             block._sprite.depth -= 2;
             block._spriteBackground.depth -= 2;
             block._label.depth -= 2;
-            float delay = block._tweenPosition.duration;
-            yield return new WaitForSeconds(delay);
+            yield return new WaitForSeconds(block._tweenPosition.duration);
             block._sprite.depth += 2;
             block._spriteBackground.depth += 2;
             block._label.depth += 2;
