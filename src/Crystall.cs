@@ -67,7 +67,7 @@ public class Crystall : MonoBehaviour
 	{
 		// Moved far off-screen rather than deactivated before it goes back to the pool.
 		_transform.localPosition = new Vector3( 10000f, 10000f, 10000f );
-		PoolCollection.GetPool( (int)EPoolType.Crystalls ).FreeElement( _transform );
+		PoolCollection.GetPool( EPoolType.Crystalls ).FreeElement( _transform );
 	}
 
 }

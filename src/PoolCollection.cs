@@ -21,14 +21,9 @@ public class PoolCollection : MonoSingleton<PoolCollection>
         }
     }
 
-    public static Pool GetPool(int index)
-    {
-        return Instance._pools[index];
-    }
-
     public static Pool GetPool(EPoolType type)
     {
-        return GetPool((int)type);
+        return Instance._pools[(int)type];
     }
 
     public class Pool

@@ -88,7 +88,7 @@ namespace Obnerix
 			_endCoinsPerCrystall = value - ( _coinsPerCrystall * count );
 			_crystallsParent.position = startPosition;
 			for ( int a = 0; a < count; a++ ) {
-				_tmpCrystall = ( Crystall )( PoolCollection.GetPool( (int)EPoolType.Crystalls ).GetElement()._script );
+				_tmpCrystall = ( Crystall )( PoolCollection.GetPool( EPoolType.Crystalls ).GetElement()._script );
 				// Targets are random within ±_range of the burst centre on each axis.
 				_rangeX = _crystallsParent.position.x + UnityEngine.Random.Range( -_range, _range );
 				_rangeY = _crystallsParent.position.y + UnityEngine.Random.Range( -_range, _range );

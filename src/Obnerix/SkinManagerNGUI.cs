@@ -279,7 +279,7 @@ namespace Obnerix {
                             _openSpecialSkins++;
 
                             skin.GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(i);
-                            skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[1];
+                            skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
 
 
                             skin.GetChild(1).gameObject.SetActive(false);
@@ -308,10 +308,10 @@ namespace Obnerix {
                     skin.GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(i);
 
                     if (_openSkins[i] == 1) {
-                        skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[1];
+                        skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
                         skin.GetChild(1).gameObject.SetActive(false);
                     } else {
-                        skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[0];
+                        skin.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Disable];
                     }
                 }
 
@@ -330,7 +330,7 @@ namespace Obnerix {
             skin2.localScale = Vector3.one;
 
             skin2.GetChild(0).GetComponent<UITexture>().mainTexture = GetSkinTexture(_skinTextures.Count - 1);
-            skin2.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[1];
+            skin2.GetChild(0).GetComponent<UITexture>().color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
             skin2.GetChild(1).gameObject.SetActive(false);
 
             _transformSkins[_totalSkins] = skin2;
@@ -632,7 +632,7 @@ namespace Obnerix {
             _taLockButton.value = 0f;
             _taPlayButton.PlayForward();
 
-            skinSprite.color = MonoSingleton<ColorManager>.Instance._skinsInShop[1];
+            skinSprite.color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
             skinSprite.GetComponent<TweenScale>().PlayForward();
             openSkin.GetChild(1).gameObject.SetActive(false);
 
@@ -819,7 +819,7 @@ namespace Obnerix {
             MonoSingleton<SoundController>.Instance.PlayClip(8);
 
             UITexture skinSprite = openSkin.GetChild(0).GetComponent<UITexture>();
-            skinSprite.color = MonoSingleton<ColorManager>.Instance._skinsInShop[1];
+            skinSprite.color = MonoSingleton<ColorManager>.Instance._skinsInShop[(int)ESkinState.Buyed];
             skinSprite.GetComponent<TweenScale>().PlayForward();
             openSkin.GetChild(1).gameObject.SetActive(false);
             _taPlayButton.PlayForward();

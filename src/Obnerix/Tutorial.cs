@@ -326,7 +326,7 @@ namespace Obnerix
                 {
                     _mainBlock._xPos += direction;
                     _mainBlock._transform.localPosition = new Vector3(_mainBlock._xPos * 200f, _mainBlock._yPos * 200f, 0);
-                    MonoSingleton<SoundController>.Instance.PlayClip(4);
+                    MonoSingleton<SoundController>.Instance.PlayClip(ESounds.BlockMove);
                 }
             }
         }

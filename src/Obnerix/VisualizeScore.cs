@@ -68,8 +68,8 @@ namespace Obnerix
 	// Деспавним
 	public void Despawn()
 		{
-		// Pool 1 must be the pool this element came from.
-		PoolCollection.GetPool(1).FreeElement(_transform);		
+		// The VisualizeScore pool must be the pool this element came from.
+		PoolCollection.GetPool(EPoolType.VisualizeScore).FreeElement(_transform);		
 		}
 	}
 }

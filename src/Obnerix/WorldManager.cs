@@ -271,7 +271,7 @@ namespace Obnerix
                     _blocks[row, column]._value = 0;
                     _blocks[row, column]._xPos = column;
                     _blocks[row, column]._yPos = row;
-                    _blocks[row, column]._transform = PoolCollection.GetPool(0).GetElement()._transform;
+                    _blocks[row, column]._transform = PoolCollection.GetPool(EPoolType.Cells).GetElement()._transform;
                     _blocks[row, column]._transform.parent = _parentBlocks;
                     _blocks[row, column]._transform.localScale = Vector3.one;
                     _blocks[row, column]._transform.localPosition = new Vector3(column * 200.0f, row * 200.0f, 0.0f);
